@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BasicTrigGraph
+{
+    public partial class App : Application
+    {
+    }
+}
