@@ -124,3 +124,31 @@ public class NumberSystemTests
         Assert.Equal("\\frac{\\sqrt{3}}{2}", trig.SinExact.ToLaTeX());
     }
 }
+
+public class LaTeXParserTests
+{
+    [Fact]
+    public void Parse_BuildsFractionRootAndSuperscript()
+    {
+        LaTeXRow row = LaTeXParser.Parse(@"\mathrm{sin}\,\frac{\sqrt{3}}{2} = 60^{\circ}");
+
+        Assert.Collection(row.Items,
+            item => Assert.Equal(new LaTeXSymbol("sin", LaTeXSymbolKind.Text), Assert.Single(Assert.IsType<LaTeXRow>(item).Items)),
+            item => Assert.IsType<LaTeXSpace>(item),
+            item =>
+            {
+                var fraction = Assert.IsType<LaTeXFraction>(item);
+                var root = Assert.IsType<LaTeXRoot>(Assert.Single(Assert.IsType<LaTeXRow>(fraction.Numerator).Items));
+                Assert.Equal(new LaTeXSymbol("3", LaTeXSymbolKind.Number), Assert.Single(Assert.IsType<LaTeXRow>(root.Radicand).Items));
+            },
+            item => Assert.Equal(new LaTeXSymbol("=", LaTeXSymbolKind.Operator), item),
+            item =>
+            {
+                var script = Assert.IsType<LaTeXSuperscript>(item);
+                Assert.Equal(new LaTeXSymbol("60", LaTeXSymbolKind.Number), script.Base);
+                Assert.Equal(new LaTeXSymbol("∘", LaTeXSymbolKind.Text), Assert.Single(Assert.IsType<LaTeXRow>(script.Exponent).Items));
+            });
+
+        Assert.Throws<FormatException>(() => LaTeXParser.Parse(@"\frac{1}{2"));
+    }
+}
