@@ -94,7 +94,7 @@ public sealed class TrigFunctionInfo
             try
             {
                 CoordinateTrig query = new CoordinateTrig();
-                query.UpdateByAngle(cCoefficient, AngleMode.Pi);
+                query.UpdateByAngle(cCoefficient, AngleMode.PiRadian);
 
                 if (query is { IsValid: true, IsExact: true })
                 {

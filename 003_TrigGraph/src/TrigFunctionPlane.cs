@@ -87,7 +87,7 @@ public class TrigFunctionPlane : CoordinatePlane
     /// <summary>
     /// 곡선을 다시 만들고 좌표평면을 갱신한 뒤, 계산 결과와 눈금을 새로 만든다.
     /// </summary>
-    public void UpdateCoordinate()
+    public override void UpdateCoordinate()
     {
         // The curve is rebuilt before the base update. Info is set before InfoChanged fires, so
         // handlers read the new results. Ticks come last so they draw over the base grid.
