@@ -250,7 +250,7 @@ namespace BasicTrigGraph
             {
                 // tan은 90도, 270도가 정의되지 않음
                 bool isEnabled = !(SelectedFunction == TrigFunctionKind.Tan &&
-                                   val.PointQuadrant == Quadrant.TopY);
+                                   val.PointQuadrant == Quadrant.OnYAxis);
 
                 var radVis = Pi.ToCanvas(val.NormalizedPiCoefficient, fontSize: 16, decimalPlaces: 2);
                 var degVis = NumberSystem.LaTexRenderer.Render($"({val.NormalizedDegree}^{{\\circ}})",
@@ -394,7 +394,7 @@ namespace BasicTrigGraph
 
         private void ApplyExactAngle(Rational piCoefficient)
         {
-            CurrentTrig.UpdateByAngle(piCoefficient);
+            CurrentTrig.UpdateByAngle(piCoefficient, AngleMode.PiRadian);
             // SelectedRadian keeps the coefficient as given, while the button highlight below
             // compares against the coefficient after Angle.NormalizeRadianPi.
             SelectedRadian = piCoefficient.ToDouble() * Math.PI;
@@ -408,7 +408,7 @@ namespace BasicTrigGraph
 
         private void ApplyApproxAngle(double radian)
         {
-            CurrentTrig.UpdateByAngle(radian, AngleMode.RadianApproximate);
+            CurrentTrig.UpdateByAngle(radian, AngleMode.Radian);
             SelectedRadian = radian;
             // Null marks the selection as approximate for readers of SelectedPiCoefficient.
             SelectedPiCoefficient = null;
