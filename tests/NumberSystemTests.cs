@@ -151,4 +151,16 @@ public class LaTeXParserTests
 
         Assert.Throws<FormatException>(() => LaTeXParser.Parse(@"\frac{1}{2"));
     }
+
+    [Fact]
+    public void Helper_WritesSignedTermsAndFactors()
+    {
+        // TrigFunctionInfo의 y절편: \left(A\right)\times 인수 + D
+        Assert.Equal(@"\left(-\frac{1}{2}\right)", LaTeXHelper.FactorLaTeX(new Rational(-1, 2)));
+        Assert.Equal(@"\frac{\sqrt{3}}{2}", LaTeXHelper.FactorLaTeX(new Rational(1, 2) * new Radical(2, 3)));
+        Assert.Equal(@"-\frac{1}{2}", LaTeXHelper.SignedTermLaTeX(new Rational(-1, 2), -0.5));
+        Assert.Equal("+1", LaTeXHelper.SignedTermLaTeX(null, 1.0));
+        Assert.Equal("", LaTeXHelper.SignedTermLaTeX(Rational.Zero, 0.3));
+        Assert.Equal("0.785", LaTeXHelper.DecimalText(Math.PI / 4));
+    }
 }
