@@ -24,8 +24,6 @@ public sealed class FunctionData
 
     private readonly Func<double, double> _function;
 
-    public string Expression { get; }
-
     /// <summary>정의역의 양 끝(포함). null이면 보이는 범위 전체입니다.</summary>
     public double? Start { get; }
     public double? End { get; }
@@ -47,7 +45,6 @@ public sealed class FunctionData
 
     private FunctionData(string expression, double? start, double? end, FunctionSamplingMode mode, double density)
     {
-        Expression = expression;
         Start = start;
         End = end;
         Mode = mode;
