@@ -137,7 +137,7 @@ public static class LaTeXParser
             _pos++;
             LaTeXSymbolKind kind = ch switch
             {
-                '+' or '-' or '=' or '<' or '>' => LaTeXSymbolKind.Operator,
+                '+' or '-' or '=' => LaTeXSymbolKind.Operator,
                 ',' => LaTeXSymbolKind.Punctuation,
                 _ => LaTeXSymbolKind.Text,
             };
@@ -171,7 +171,6 @@ public static class LaTeXParser
             }
 
             if (Symbols.TryGetValue(name, out LaTeXSymbol? symbol)) return symbol;
-            if (name is "{" or "}") return new LaTeXSymbol(name, LaTeXSymbolKind.Text);
             throw Error($"모르는 명령 \\{name}");
         }
 
@@ -179,11 +178,6 @@ public static class LaTeXParser
         {
             while (char.IsWhiteSpace(Current)) _pos++;
             if (Current == '\0') throw Error("괄호가 없습니다");
-            if (Current == '\\')
-            {
-                _pos += 2;
-                return text[_pos - 1].ToString();
-            }
             return text[_pos++] == '.' ? "" : text[_pos - 1].ToString();
         }
     }
