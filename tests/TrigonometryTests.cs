@@ -80,8 +80,12 @@ public class TrigonometryTests
     public void CoordinateTrig_ReportsParseFailureAndOrigin()
     {
         var trig = new CoordinateTrig();
+        var announced = new List<string?>();
+        trig.PropertyChanged += (_, e) => announced.Add(e.PropertyName);
         trig.UpdateByAngle("abc", AngleMode.Degree);
         Assert.Equal(TrigInputValidity.ParseFailed, trig.Validity);
+        Assert.Contains(nameof(CoordinateTrig.IsValid), announced);
+        Assert.Contains(nameof(CoordinateTrig.ErrorMessage), announced);
         Assert.StartsWith("[계산 불가 : ParseFailed]", trig.SaveResult());
 
         trig.UpdateByCoordinate(Rational.Zero, Rational.Zero);

@@ -439,6 +439,7 @@ namespace BasicTrigGraph
             // The button rebuild comes before FunctionChanged so listeners already see the
             // tan-specific enabled states.
             RebuildSpecialAngleButtons();
+            UpdateSpecialAngleSelection(SelectedPiCoefficient is null ? null : Angle.NormalizeRadianPi(SelectedPiCoefficient));
             NotifyInfoPanelChanged();
             FunctionChanged?.Invoke(this, EventArgs.Empty);
         }

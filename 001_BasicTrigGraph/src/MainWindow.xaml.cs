@@ -435,8 +435,9 @@ namespace BasicTrigGraph
             var visual = new DrawingVisual();
             using (DrawingContext dc = visual.RenderOpen())
             {
-                dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, source.PixelWidth, source.PixelHeight));
-                dc.DrawImage(source, new Rect(0, 0, source.PixelWidth, source.PixelHeight));
+                // Width/Height are device-independent units at the source DPI, which the target bitmap keeps.
+                dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, source.Width, source.Height));
+                dc.DrawImage(source, new Rect(0, 0, source.Width, source.Height));
             }
 
             var bitmap = new RenderTargetBitmap(

@@ -423,8 +423,6 @@ namespace Trigonometry
         /// </summary> 
         private void RaiseAllChanged()
         {
-            // Only the names listed here are announced; a new computed property stays stale in
-            // bindings unless it is added.
             OnPropertyChanged(nameof(X));
             OnPropertyChanged(nameof(Y));
             OnPropertyChanged(nameof(Distance));
@@ -438,6 +436,11 @@ namespace Trigonometry
             OnPropertyChanged(nameof(Cot));
             OnPropertyChanged(nameof(IsExact));
             OnPropertyChanged(nameof(SpecialAngle));
+            OnPropertyChanged(nameof(PointQuadrant));
+            OnPropertyChanged(nameof(Mode));
+            OnPropertyChanged(nameof(Validity));
+            OnPropertyChanged(nameof(IsValid));
+            OnPropertyChanged(nameof(ErrorMessage));
         }
     }
 }
