@@ -2,7 +2,7 @@ using System.Globalization;
 using NumberSystem;
 using Trigonometry;
 
-// 사용법: dotnet run --project 002_Trigonometry/example -- <각도> [Degree|Radian|PiRadian]
+// 사용법: dotnet run --project Trigonometry/example -- <각도> [Degree|Radian|PiRadian]
 // 예: 240 Degree, 0.75 PiRadian, 1 Radian
 string angle = args.Length > 0 ? args[0] : "240";
 AngleMode mode = args.Length > 1 ? Enum.Parse<AngleMode>(args[1], ignoreCase: true) : AngleMode.Degree;
