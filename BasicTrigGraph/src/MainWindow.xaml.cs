@@ -9,18 +9,12 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
-using Shapes_Line = System.Windows.Shapes.Line;
-using Shapes_Path = System.Windows.Shapes.Path;
-using Input_Key = System.Windows.Input.Key;
-using Controls_Image = System.Windows.Controls.Image;
-using Controls_Orientation = System.Windows.Controls.Orientation;
-using Media_Color     = System.Windows.Media.Color;
 using Brush = System.Windows.Media.Brush;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Windows.Threading;
-using Path = System.IO.Path;
+using Path = System.Windows.Shapes.Path;
 using System;
 using Grid = System.Windows.Controls.Grid;
 
@@ -152,9 +146,9 @@ namespace BasicTrigGraph
             // marker dots from earlier frames stay, so the dots build up along the curve.
             RemoveTaggedChildren(_graphOverlay, "animCurve");
 
-            var curvePolyline = new System.Windows.Shapes.Polyline
+            var curvePolyline = new Polyline
             {
-                Stroke = System.Windows.Media.Brushes.Red,
+                Stroke = Brushes.Red,
                 StrokeThickness = 2.0,
                 Tag = "animCurve"
             };
@@ -185,11 +179,11 @@ namespace BasicTrigGraph
 
             var unitOrigin = _unitCirclePlane.ToScreenPoint(new Point(0, 0));
             var unitPoint = _unitCirclePlane.ToScreenPoint(new Point(cosValue, sinValue));
-            _unitOverlay.Children.Add(ProjectUtil.drawLine(unitOrigin.X, unitOrigin.Y, unitPoint.X, unitPoint.Y, 2, System.Windows.Media.Brushes.Red));
-            _unitOverlay.Children.Add(ProjectUtil.MakeDot(unitPoint, System.Windows.Media.Brushes.Red, 4));
+            _unitOverlay.Children.Add(ProjectUtil.MakeLine(unitOrigin.X, unitOrigin.Y, unitPoint.X, unitPoint.Y, 2, Brushes.Red));
+            _unitOverlay.Children.Add(ProjectUtil.MakeDot(unitPoint, Brushes.Red, 4));
 
             var graphMarker = _functionPlane.ToScreenPoint(new Point(theta, sinValue));
-            _graphOverlay.Children.Add(ProjectUtil.MakeDot(graphMarker, System.Windows.Media.Brushes.Red, 2));
+            _graphOverlay.Children.Add(ProjectUtil.MakeDot(graphMarker, Brushes.Red, 2));
 
             // Both endpoints are mapped into WindowOverlay's coordinates so one line can span the
             // two panels. The overlay is not hit-testable, so it does not block clicks.
@@ -197,13 +191,13 @@ namespace BasicTrigGraph
             var connectorEnd = _functionPlane.TranslatePoint(graphMarker, WindowOverlay);
 
             RemoveConnectorFromWindowOverlay();
-            WindowOverlay.Children.Add(new System.Windows.Shapes.Line
+            WindowOverlay.Children.Add(new Line
             {
                 X1 = connectorStart.X,
                 Y1 = connectorStart.Y,
                 X2 = connectorEnd.X,
                 Y2 = connectorEnd.Y,
-                Stroke = System.Windows.Media.Brushes.Black,
+                Stroke = Brushes.Black,
                 StrokeThickness = 1,
                 Tag = "connector"
             });
@@ -225,13 +219,13 @@ namespace BasicTrigGraph
                 if (angle < visibleStart || angle > visibleEnd) continue;
 
                 var point = _functionPlane.ToScreenPoint(new Point(angle, 0.0));
-                _graphOverlay.Children.Add(new System.Windows.Shapes.Line
+                _graphOverlay.Children.Add(new Line
                 {
                     X1 = point.X,
                     Y1 = 0,
                     X2 = point.X,
                     Y2 = _functionPlane.Height,
-                    Stroke = System.Windows.Media.Brushes.LightGray,
+                    Stroke = Brushes.LightGray,
                     StrokeDashArray = new DoubleCollection { 2, 3 },
                     StrokeThickness = 1,
                     Tag = "quarterTick"
@@ -255,42 +249,41 @@ namespace BasicTrigGraph
             // Near zero the arc's start and end coincide, so no sector is drawn.
             if (theta < 1e-6) return;
 
-            double radiusMath = radiusFraction;
             // The pixel radius uses only the X interval. This relies on X and Y intervals being
             // equal, as RecomputeLayout sets them.
-            double radiusCanvas = radiusMath * _unitCirclePlane.XCanvasInterval;
+            double radiusCanvas = radiusFraction * _unitCirclePlane.XCanvasInterval;
 
             var origin = _unitCirclePlane.ToScreenPoint(new Point(0, 0));
-            var start = _unitCirclePlane.ToScreenPoint(new Point(radiusMath, 0));
+            var start = _unitCirclePlane.ToScreenPoint(new Point(radiusFraction, 0));
             var end = _unitCirclePlane.ToScreenPoint(
-                new Point(radiusMath * Math.Cos(theta), radiusMath * Math.Sin(theta)));
+                new Point(radiusFraction * Math.Cos(theta), radiusFraction * Math.Sin(theta)));
 
             // Sweeps over π need the large-arc flag, because two endpoints alone fit both the
             // short and the long arc.
             bool isLargeArc = theta > Math.PI;
 
-            var figure = new System.Windows.Media.PathFigure
+            var figure = new PathFigure
             {
                 StartPoint = origin,
                 IsClosed = true
             };
-            figure.Segments.Add(new System.Windows.Media.LineSegment(start, true));
-            figure.Segments.Add(new System.Windows.Media.ArcSegment(
+            figure.Segments.Add(new LineSegment(start, true));
+            figure.Segments.Add(new ArcSegment(
                 end,
                 new Size(radiusCanvas, radiusCanvas),
                 0,
                 isLargeArc,
-                System.Windows.Media.SweepDirection.Counterclockwise,
+                SweepDirection.Counterclockwise,
                 true));
 
-            var geometry = new System.Windows.Media.PathGeometry();
+            var geometry = new PathGeometry();
             geometry.Figures.Add(figure);
 
-            _unitOverlay.Children.Add(new Shapes_Path
+            _unitOverlay.Children.Add(new Path
             {
                 Data = geometry,
-                Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(110, 255, 0, 0)),
-                Stroke = System.Windows.Media.Brushes.Red,
+                Fill = new SolidColorBrush(Color.FromArgb(110, 255, 0, 0)),
+                Stroke = Brushes.Red,
                 StrokeThickness = 1
             });
         }
@@ -317,7 +310,7 @@ namespace BasicTrigGraph
 
         private void AngleBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key != Input_Key.Enter)
+            if (e.Key != Key.Enter)
                 return;
 
             // Marks Enter as handled so the MathBox does not also process it.
@@ -468,15 +461,15 @@ namespace BasicTrigGraph
             _unitCirclePlane.HideGuideLine();
             // The transparent background has no effect on input because hit testing is off. Clicks
             // pass through to the plane below.
-            _unitOverlay = new Canvas { IsHitTestVisible = false,Background = System.Windows.Media.Brushes.Transparent,HorizontalAlignment = HorizontalAlignment.Left,VerticalAlignment = VerticalAlignment.Top };
+            _unitOverlay = new Canvas { IsHitTestVisible = false,Background = Brushes.Transparent,HorizontalAlignment = HorizontalAlignment.Left,VerticalAlignment = VerticalAlignment.Top };
             UnitCircleContainer.Children.Add(_unitCirclePlane);
             UnitCircleContainer.Children.Add(_unitOverlay);
 
             // The circle is plotted as two half-functions, ±sqrt(1−x²) over [−1, 1].
             FunctionData upperHalf = new("sqrt(1-x^2)", -1.0, 1.0, FunctionSamplingMode.AdaptiveZoom, 1.0);
             FunctionData lowerHalf = new("-sqrt(1-x^2)", -1.0, 1.0, FunctionSamplingMode.AdaptiveZoom, 1.0);
-            _unitCirclePlane.Functions.Add(new PlottedFunction(upperHalf, System.Windows.Media.Brushes.Black, 1.5));
-            _unitCirclePlane.Functions.Add(new PlottedFunction(lowerHalf, System.Windows.Media.Brushes.Black, 1.5));
+            _unitCirclePlane.Functions.Add(new PlottedFunction(upperHalf, Brushes.Black, 1.5));
+            _unitCirclePlane.Functions.Add(new PlottedFunction(lowerHalf, Brushes.Black, 1.5));
 
             const double paneWidth = 1200.0;
             const double paneHeight = 400.0;
@@ -494,7 +487,7 @@ namespace BasicTrigGraph
             _graphOverlay = new Canvas
             {
                 IsHitTestVisible = false,
-                Background = System.Windows.Media.Brushes.Transparent,
+                Background = Brushes.Transparent,
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Top,
                 ClipToBounds = true
@@ -596,11 +589,11 @@ namespace BasicTrigGraph
 
             // The scale fits one period plus 8% into the width left of the margin, and the full
             // amplitude with 15% headroom into half the height. For a 1000×600 graph, the margin
-            // is 60, X = 940/6.786 ≈ 138.5 and the amplitude is 600/2/1.15 ≈ 260.9, so 138.5 px
-            // per unit is used. Tan halves this to ≈ 69.3.
-            double X = (graphWidth - minimumLeftMargin) / VisibleSpan;
-            double amplitudeAcrossTwoPanels = graphHeight / 2.0 / AmplitudeMarginRatio;
-            double fittedScale = Math.Min(X, amplitudeAcrossTwoPanels)
+            // is 60, widthScale = 940/6.786 ≈ 138.5 and heightScale = 600/2/1.15 ≈ 260.9, so
+            // 138.5 px per unit is used. Tan halves this to ≈ 69.3.
+            double widthScale = (graphWidth - minimumLeftMargin) / VisibleSpan;
+            double heightScale = graphHeight / 2.0 / AmplitudeMarginRatio;
+            double fittedScale = Math.Min(widthScale, heightScale)
                 * (_vm.SelectedFunction == TrigFunctionKind.Tan ? 0.5 : 1.0);
             double unitPixelsPerUnit = ClampPixelsPerUnit(fittedScale);
 
@@ -676,7 +669,7 @@ namespace BasicTrigGraph
                 1.0);
             _functionPlane.Functions.Add(
                 new PlottedFunction(fd,
-                    System.Windows.Media.Brushes.Red, 2.0));
+                    Brushes.Red, 2.0));
         }
 
         private void RedrawUnitCircleOverlay()
@@ -715,19 +708,19 @@ namespace BasicTrigGraph
             const double strokeThick = 3;
 
             // The leg for the selected function is red and the other leg is black.
-            bool CosIsHighlighted = _vm.SelectedFunction == TrigFunctionKind.Cos;
+            bool cosIsHighlighted = _vm.SelectedFunction == TrigFunctionKind.Cos;
 
-            System.Windows.Media.Brush cosSegmentColor = CosIsHighlighted
-                ? System.Windows.Media.Brushes.Red
-                : System.Windows.Media.Brushes.Black;
+            Brush cosSegmentColor = cosIsHighlighted
+                ? Brushes.Red
+                : Brushes.Black;
 
-            System.Windows.Media.Brush sinSegmentColor = CosIsHighlighted
-                ? System.Windows.Media.Brushes.Black
-                : System.Windows.Media.Brushes.Red;
+            Brush sinSegmentColor = cosIsHighlighted
+                ? Brushes.Black
+                : Brushes.Red;
 
-            System.Windows.Media.Brush hypotenuseColor = System.Windows.Media.Brushes.Blue;
+            Brush hypotenuseColor = Brushes.Blue;
 
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = originScreen.X,
                 Y1 = originScreen.Y,
@@ -736,7 +729,7 @@ namespace BasicTrigGraph
                 Stroke = hypotenuseColor,
                 StrokeThickness = strokeThick
             });
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = originScreen.X,
                 Y1 = originScreen.Y,
@@ -745,7 +738,7 @@ namespace BasicTrigGraph
                 Stroke = cosSegmentColor,
                 StrokeThickness = strokeThick
             });
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = footScreen.X,
                 Y1 = footScreen.Y,
@@ -758,7 +751,7 @@ namespace BasicTrigGraph
             AddRightAngleMark(footScreen, cos, sin);
 
             _unitOverlay.Children.Add(
-                ProjectUtil.MakeDot(endScreen, System.Windows.Media.Brushes.Black, 4));
+                ProjectUtil.MakeDot(endScreen, Brushes.Black, 4));
 
             if (_vm.SelectedFunction == TrigFunctionKind.Sin)
             {
@@ -769,8 +762,8 @@ namespace BasicTrigGraph
                 Point legAnchor = new Point(footScreen.X, (footScreen.Y + endScreen.Y) / 2.0);
                 // Puts the label on the outer side of the vertical leg: to the right when the foot
                 // is at or right of the y-axis.
-                bool sinNonNegative = cos >= 0;
-                AddLegLabelHorizontal(legAnchor, sinLabel, sinNonNegative);
+                bool cosNonNegative = cos >= 0;
+                AddLegLabelHorizontal(legAnchor, sinLabel, cosNonNegative);
             }
             else if (_vm.SelectedFunction == TrigFunctionKind.Cos)
             {
@@ -782,8 +775,8 @@ namespace BasicTrigGraph
                 double degree = ProjectUtil.NormalizeDegree(_vm.SelectedRadian);
                 // Angles up to 180° put the triangle above the axis, so the label goes below the
                 // horizontal leg, and above it otherwise.
-                bool cosNonNegative = degree <= 180.0;
-                AddLegLabelVertical(legAnchor, cosLabel, cosNonNegative);
+                bool sinNonNegative = degree <= 180.0;
+                AddLegLabelVertical(legAnchor, cosLabel, sinNonNegative);
             }
 
             if (_vm.SelectedFunction == TrigFunctionKind.Sin)
@@ -807,7 +800,7 @@ namespace BasicTrigGraph
             // labeled i/2. For example, i = 3 with tan gives 3/4·π.
             double spacing = _vm.SelectedFunction == TrigFunctionKind.Tan
                 ? Math.PI / 4 : Math.PI / 2;
-            int fd = _vm.SelectedFunction == TrigFunctionKind.Tan ? 4 : 2;
+            int tickDenominator = _vm.SelectedFunction == TrigFunctionKind.Tan ? 4 : 2;
 
             double visibilityStart = _functionPlane.VisibleXStart;
             double visibilityEnd = _functionPlane.VisibleXEnd;
@@ -823,9 +816,9 @@ namespace BasicTrigGraph
                 if (angle < visibilityStart || angle > visibilityEnd)
                     continue;
                 Point tickP = _functionPlane.ToScreenPoint(new Point(angle, 0));
-                _graphOverlay.Children.Add(ProjectUtil.drawLine(tickP.X, 0, tickP.X, _functionPlane.Height, 1, System.Windows.Media.Brushes.Blue));
+                _graphOverlay.Children.Add(ProjectUtil.MakeLine(tickP.X, 0, tickP.X, _functionPlane.Height, 1, Brushes.Blue));
                 Canvas labelCanvas = Pi.ToCanvas(
-                    new Rational(i, fd), fontSize: 18);
+                    new Rational(i, tickDenominator), fontSize: 18);
                 labelCanvas.Measure(new Size(double.PositiveInfinity,
                     double.PositiveInfinity));
                 // Labels sit 10 px right of the tick's center and 6 px above the axis.
@@ -850,12 +843,10 @@ namespace BasicTrigGraph
                 double.IsInfinity(yValue)) return;
 
             double xValue = _vm.SelectedRadian;
-            double inValue = yValue;
-            Point dot = _functionPlane.ToScreenPoint(new Point(xValue, inValue));
+            Point dot = _functionPlane.ToScreenPoint(new Point(xValue, yValue));
             Point foot = _functionPlane.ToScreenPoint(new Point(xValue, 0));
-            _graphOverlay.Children.Add(ProjectUtil.drawLine(dot.X,dot.Y,foot.X,foot.Y,3,System.Windows.Media.Brushes.Red));
-            _graphOverlay.Children.Add(ProjectUtil.MakeDot(dot,System.Windows.Media.Brushes.Black,4));
-            _graphOverlay.Children.Add(ProjectUtil.MakeDot(dot,System.Windows.Media.Brushes.Black,4));
+            _graphOverlay.Children.Add(ProjectUtil.MakeLine(dot.X,dot.Y,foot.X,foot.Y,3,Brushes.Red));
+            _graphOverlay.Children.Add(ProjectUtil.MakeDot(dot,Brushes.Black,4));
             FrameworkElement label = BuildCoordinateLabel();
             label.Measure(new Size(double.PositiveInfinity,
                 double.PositiveInfinity));
@@ -885,13 +876,13 @@ namespace BasicTrigGraph
             Point fromCanvas = _unitCirclePlane.TranslatePoint(circlePointLocal, WindowOverlay);
             Point toCanvas = _functionPlane.TranslatePoint(graphPointScreen, WindowOverlay);
 
-            var connector = new Shapes_Line
+            var connector = new Line
             {
                 X1 = fromCanvas.X,
                 Y1 = fromCanvas.Y,
                 X2 = toCanvas.X,
                 Y2 = toCanvas.Y,
-                Stroke = System.Windows.Media.Brushes.Black,
+                Stroke = Brushes.Black,
                 StrokeThickness = 1,
                 Tag = "connector"
             };
@@ -917,7 +908,7 @@ namespace BasicTrigGraph
             _unitOverlay.Children.Add(
                 ProjectUtil.MakeDot(
                     screenPoint,
-                    System.Windows.Media.Brushes.Black,
+                    Brushes.Black,
                     4));
         }
         private FrameworkElement BuildCoordinateLabel()
@@ -982,7 +973,7 @@ namespace BasicTrigGraph
                     new Point(footPoint.X + horizontalDir * ArmLength, footPoint.Y + verticalDir * ArmLength),
                     new Point(footPoint.X, footPoint.Y + verticalDir * ArmLength)
                 },
-                Stroke = System.Windows.Media.Brushes.Gray,
+                Stroke = Brushes.Gray,
                 StrokeThickness = 1
             };
             _unitOverlay.Children.Add(markerPolyline);
@@ -1037,44 +1028,42 @@ namespace BasicTrigGraph
             // A zero angle draws no sector.
             if (normalized < 1e-9) return;
 
-            double radiusMath = radiusFraction;
-
             Point origin = _unitCirclePlane.ToScreenPoint(
                 new Point(0, 0));
             Point start = _unitCirclePlane.ToScreenPoint(
-                new Point(radiusMath, 0));
+                new Point(radiusFraction, 0));
             Point end = _unitCirclePlane.ToScreenPoint(
-                new Point(radiusMath * Math.Cos(normalized),
-                          radiusMath * Math.Sin(normalized)));
+                new Point(radiusFraction * Math.Cos(normalized),
+                          radiusFraction * Math.Sin(normalized)));
 
             bool isLargeArc = normalized > Math.PI;
 
-            var sectorFigure = new System.Windows.Media.PathFigure
+            var sectorFigure = new PathFigure
             {
                 StartPoint = origin,
                 IsClosed = true
             };
             sectorFigure.Segments.Add(
-                new System.Windows.Media.LineSegment(start, true));
+                new LineSegment(start, true));
             sectorFigure.Segments.Add(
-                new System.Windows.Media.ArcSegment(
+                new ArcSegment(
                     end,
                     new Size(radiusFraction * _unitCirclePlane.XCanvasInterval, radiusFraction * _unitCirclePlane.XCanvasInterval),
                     0.0,
                     isLargeArc,
-                    System.Windows.Media.SweepDirection.Counterclockwise,
+                    SweepDirection.Counterclockwise,
                     true));
 
-            var geometry = new System.Windows.Media.PathGeometry();
+            var geometry = new PathGeometry();
             geometry.Figures.Add(sectorFigure);
 
             _unitOverlay.Children.Add(
-                new Shapes_Path
+                new Path
                 {
                     Data = geometry,
-                    Fill = new System.Windows.Media.SolidColorBrush(
-                        System.Windows.Media.Color.FromArgb(110, 255, 0, 0)),
-                    Stroke = System.Windows.Media.Brushes.Red,
+                    Fill = new SolidColorBrush(
+                        Color.FromArgb(110, 255, 0, 0)),
+                    Stroke = Brushes.Red,
                     StrokeThickness = 1
                 });
         }
@@ -1097,31 +1086,31 @@ namespace BasicTrigGraph
 
             const double Thickness = 2;
 
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = origin.X,
                 Y1 = origin.Y,
                 X2 = topVertex.X,
                 Y2 = topVertex.Y,
-                Stroke = System.Windows.Media.Brushes.OrangeRed,
+                Stroke = Brushes.OrangeRed,
                 StrokeThickness = Thickness
             });
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = origin.X,
                 Y1 = origin.Y,
                 X2 = foot.X,
                 Y2 = foot.Y,
-                Stroke = System.Windows.Media.Brushes.Black,
+                Stroke = Brushes.Black,
                 StrokeThickness = Thickness
             });
-            _unitOverlay.Children.Add(new Shapes_Line
+            _unitOverlay.Children.Add(new Line
             {
                 X1 = foot.X,
                 Y1 = foot.Y,
                 X2 = topVertex.X,
                 Y2 = topVertex.Y,
-                Stroke = System.Windows.Media.Brushes.Red,
+                Stroke = Brushes.Red,
                 StrokeThickness = Thickness
             });
 
@@ -1130,7 +1119,7 @@ namespace BasicTrigGraph
             AddRightAngleMark(foot, xSigned, ySigned);
             _unitOverlay.Children.Add(
                 ProjectUtil.MakeDot(topVertex,
-                    System.Windows.Media.Brushes.Black, 4));
+                    Brushes.Black, 4));
 
             FrameworkElement tanLabel = BuildTrigEquation(
                 "tan",
@@ -1161,13 +1150,13 @@ namespace BasicTrigGraph
             Point toCanvas = _functionPlane
                 .TranslatePoint(graphPointScreen, WindowOverlay);
 
-            var connector = new Shapes_Line
+            var connector = new Line
             {
                 X1 = fromCanvas.X,
                 Y1 = fromCanvas.Y,
                 X2 = toCanvas.X,
                 Y2 = toCanvas.Y,
-                Stroke = System.Windows.Media.Brushes.Black,
+                Stroke = Brushes.Black,
                 StrokeThickness = 1,
                 Tag = "connector"
             };
@@ -1273,10 +1262,9 @@ namespace BasicTrigGraph
             // NaN or infinity, as with tan at π/2, shows placeholder text instead of a number.
             if (double.IsNaN(approx) || double.IsInfinity(approx))
             {
-                var undefinedText = LaTexRenderer.CreateMeasuredText(
+                valueElement = LaTexRenderer.CreateMeasuredText(
                     "정의되지 않음",
                     TrigPanelFontSize);
-                valueElement = undefinedText;
             }
             else
             {
@@ -1309,7 +1297,7 @@ namespace BasicTrigGraph
         {
             var panel = new StackPanel
             {
-                Orientation = Controls_Orientation.Horizontal,
+                Orientation = Orientation.Horizontal,
                 HorizontalAlignment = HorizontalAlignment.Left,
                 Margin = margin
             };
@@ -1332,9 +1320,7 @@ namespace BasicTrigGraph
             {
                 try
                 {
-                    INumberSystem exactValue = exactGetter!();
-
-                    valueLatex = exactValue.ToLaTeX();
+                    valueLatex = exactGetter!().ToLaTeX();
                 }
                 catch (NotSupportedException)
                 {

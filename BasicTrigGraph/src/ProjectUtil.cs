@@ -33,10 +33,9 @@ namespace BasicTrigGraph
             return deg;
         }
 
-        public static Line drawLine(double x1, double y1, double x2, double y2, double strokeThickness, Brush color)
+        public static Line MakeLine(double x1, double y1, double x2, double y2, double strokeThickness, Brush color)
         {
-            Line line = new Line { X1 = x1, Y1 = y1, X2 = x2, Y2 = y2, StrokeThickness = strokeThickness ,Stroke = color};
-            return line;
+            return new Line { X1 = x1, Y1 = y1, X2 = x2, Y2 = y2, StrokeThickness = strokeThickness ,Stroke = color};
         }
         public static void RestrictToNumericInput(MathCalc.MathBox box)
         {

@@ -207,8 +207,8 @@ namespace BasicTrigGraph
             }
 
             // snapping X
-            double roundRadian = degree * Math.PI / 180.0;
-            ApplyApproxAngle(roundRadian);
+            double normalizedRadian = degree * Math.PI / 180.0;
+            ApplyApproxAngle(normalizedRadian);
         }
 
         public void SelectFromGraphClick(double clickedX)
@@ -253,7 +253,7 @@ namespace BasicTrigGraph
                                    val.PointQuadrant == Quadrant.OnYAxis);
 
                 var radVis = Pi.ToCanvas(val.NormalizedPiCoefficient, fontSize: 16, decimalPlaces: 2);
-                var degVis = NumberSystem.LaTexRenderer.Render($"({val.NormalizedDegree}^{{\\circ}})",
+                var degVis = LaTexRenderer.Render($"({val.NormalizedDegree}^{{\\circ}})",
                                               fontSize: 14, decimalPlaces: 2);
 
                 SpecialAngleButtons.Add(new SpecialAngleButtonVm
@@ -311,7 +311,7 @@ namespace BasicTrigGraph
 
         #endregion
 
-        #region 점근선 추가(문제)
+        #region 점근선
 
         public bool HasAsymptotes => SelectedFunction == TrigFunctionKind.Tan;
 
@@ -339,7 +339,7 @@ namespace BasicTrigGraph
 
                 // 수식: ( k + ½ ) π  → 2k+1 / 2 × π
                 var t = new Rational(2 * k + 1, 2);
-                var visual = NumberSystem.LaTexRenderer.Render($"x={Pi.ToLaTeX(t)}", fontSize: 12, decimalPlaces: 1);
+                var visual = LaTexRenderer.Render($"x={Pi.ToLaTeX(t)}", fontSize: 12, decimalPlaces: 1);
                 AsymptoteVisuals.Add(visual);
             }
         }
