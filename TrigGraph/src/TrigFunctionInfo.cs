@@ -73,8 +73,8 @@ public sealed class TrigFunctionInfo
         if (plane.BExact?.Simplify() is Rational bExact && bExact.IsZero == false)
         {
             Rational absB = bExact.IsNegative ? bExact.Negate() : bExact;
-            Rational exactMode = new Rational(denominator) / absB;
-            return LaTeXHelper.LabeledLaTeX("주기 = ", (exactMode * new Pi()).ToLaTeX(), fontsize);
+            Rational periodCoefficient = new Rational(denominator) / absB;
+            return LaTeXHelper.LabeledLaTeX("주기 = ", (periodCoefficient * new Pi()).ToLaTeX(), fontsize);
         }
 
         double period = denominator * Math.PI / Math.Abs(plane.B);
@@ -89,7 +89,7 @@ public sealed class TrigFunctionInfo
         // The y-intercept is f(0) = A·f(C)+D. It is exact only when C is a rational multiple of π
         // and CoordinateTrig gives an exact value; a NotSupportedException also falls through to
         // the decimal path.
-        if (NumberSystem.Pi.TryGetPiCoefficient(plane.CExact, out Rational cCoefficient))
+        if (Pi.TryGetPiCoefficient(plane.CExact, out Rational cCoefficient))
         {
             try
             {
@@ -98,19 +98,19 @@ public sealed class TrigFunctionInfo
 
                 if (query is { IsValid: true, IsExact: true })
                 {
-                    INumberSystem base_y_in = plane.FunctionKind switch
+                    INumberSystem baseExact = plane.FunctionKind switch
                     {
                         TrigFunctionKind.Sin => query.SinExact,
                         TrigFunctionKind.Cos => query.CosExact,
                         _ => query.TanExact,
                     };
 
-                    string computed_yIn = LaTeXHelper.FactorLaTeX(base_y_in) +
+                    string baseExactPlusD = LaTeXHelper.FactorLaTeX(baseExact) +
                                        LaTeXHelper.SignedTermLaTeX(plane.DExact, plane.D);
 
                     return LaTeXHelper.LabeledLaTeX("y절편: ",
                         $@"\left({ExactOrDoubleLaTeX(plane.AExact, plane.A)}\right)" +
-                        $@"\times {computed_yIn}");
+                        $@"\times {baseExactPlusD}");
                 }
             }
             catch (NotSupportedException)
@@ -119,15 +119,14 @@ public sealed class TrigFunctionInfo
         }
 
         // At x = 0 the angle Bx+C reduces to C alone.
-        double angleInC = plane.C;
         double baseValue = plane.FunctionKind switch
         {
-            TrigFunctionKind.Sin => Math.Sin(angleInC),
-            TrigFunctionKind.Cos => Math.Cos(angleInC),
-            _ => Math.Tan(angleInC),
+            TrigFunctionKind.Sin => Math.Sin(plane.C),
+            TrigFunctionKind.Cos => Math.Cos(plane.C),
+            _ => Math.Tan(plane.C),
         };
 
-        return LaTeXHelper.LabeledLaTeX($"y절편: ",
+        return LaTeXHelper.LabeledLaTeX("y절편: ",
           LaTeXHelper.DecimalText(plane.A * baseValue + plane.D));
     }
 
@@ -152,7 +151,7 @@ public sealed class TrigFunctionInfo
 
         if (plane.CExact != null)
         {
-            return NumberSystem.Pi.TryGetPiCoefficient(plane.CExact, out cCoeff);
+            return Pi.TryGetPiCoefficient(plane.CExact, out cCoeff);
         }
 
         // Without an exact C, only a C that is effectively zero is accepted, so cCoeff stays 0.
@@ -192,7 +191,7 @@ public sealed class TrigFunctionInfo
                 continue;
             }
 
-            string content = prefix + (xValue * new NumberSystem.Pi()).ToLaTeX();
+            string content = prefix + (xValue * new Pi()).ToLaTeX();
             visuals.Add(LaTeXHelper.LabeledLaTeX(string.Empty, content, fontSize));
         }
 
@@ -206,11 +205,11 @@ public sealed class TrigFunctionInfo
     {
         // x-intercepts are solved only when D is zero; otherwise the list is empty. The exact D
         // takes priority over the double when both exist.
-        bool isDomainDefined = plane.DExact is { } dExact
+        bool isDZero = plane.DExact is { } dExact
             ? dExact.IsZero
             : plane.D == 0;
 
-        if (!isDomainDefined)
+        if (!isDZero)
             return new List<FrameworkElement>();
 
         // cos is zero at nπ+π/2, while sin and tan are zero at nπ.
