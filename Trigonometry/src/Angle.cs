@@ -15,11 +15,11 @@ namespace Trigonometry
     /// 예:
     /// PiRadian 계수 5/2는 다음 형태의 원본 값에 해당합니다.
     ///
-    /// 5r/2
+    /// 5π/2
     ///
     /// 이 값은 2π의 순환을 포함하므로 다음과 같이 정규화됩니다.
     ///
-    /// 5r/2 = 2π + r/2
+    /// 5π/2 = 2π + π/2
     /// </summary>
     public static class Angle
     {
@@ -59,11 +59,11 @@ namespace Trigonometry
         {
             // decimal % keeps the dividend's sign, so -90 % 360 is -90 and the correction below
             // turns it into 270. 450 % 360 is 90 with no correction.
-            decimal normalized = degree % 360m;
+            decimal normalized = degree % DEGREE_CYCLE;
 
             // 음수일 경우 360을 더해 범위를 맞춥니다.
             if (normalized < 0m)
-                normalized += 360m;
+                normalized += DEGREE_CYCLE;
 
             return normalized;
         }
@@ -89,7 +89,7 @@ namespace Trigonometry
 
             // 정수 나눗셈 의미로 순환 횟수를 구합니다.
             // degree = 360 * cycleCount + remainder 가 성립하도록 Floor를 사용합니다.
-            decimal cycleCount = Math.Floor(degree / 360m);
+            decimal cycleCount = Math.Floor(degree / DEGREE_CYCLE);
 
             // The cast to long throws OverflowException when the cycle count lies outside the long
             // range.

@@ -177,7 +177,7 @@ public struct Vector2D : IEquatable<Vector2D>
         => $"({X}, {Y})";
     #endregion
 
-    #region 문제 2-9
+    #region 각도 / 사분면
     /// <summary>
     /// Atan2 returns values in (−π, π]; the origin gives 0.
     /// </summary>
@@ -202,7 +202,7 @@ public struct Vector2D : IEquatable<Vector2D>
     }
     #endregion
 
-    #region 문제 2-10
+    #region 삼각비
     /// <summary>
     /// A nonzero denominator is divided exactly and converted once. A zero one gives ±∞ by the
     /// numerator's sign and NaN for 0/0, so Sin of the zero vector is NaN.
@@ -260,16 +260,15 @@ public struct Vector2D : IEquatable<Vector2D>
         => DivideExact(X, Y);
     #endregion
 
-    #region 문제 2-11
+    #region Point 변환
     /// <summary>
     /// Converts to a WindowsBase Point, so radicals lose their exact form.
     /// </summary>
     public Point GetPointAsDoubleValue()
     {
-        Point point = new Point(
+        return new Point(
             X.ToDouble(),
             Y.ToDouble());
-        return point;
     }
     #endregion
 }
